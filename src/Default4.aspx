@@ -1,0 +1,2 @@
+<%@ Page Language="C#" Inherits="Default4" %>
+<% DataShowA(); DataShowB(); DataShowC(); DataShowD(); %>
