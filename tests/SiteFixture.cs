@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Security.Tests;
@@ -66,6 +68,25 @@ public sealed class SiteFixture : IDisposable
         string error = shell.StandardError.ReadToEnd();
         shell.WaitForExit();
         return shell.ExitCode == 0 ? output.Trim() : throw new InvalidOperationException(error);
+    }
+
+    // A member of company coNo with its limits in class 01, whose password is "pw".
+    public void AddMember(string userId, string coNo = "001", int level = 4, double xynd = 10000, double xyndyy = 0,
+        int unpass = 0, string classId = "00010001", double dz = 2000, double dd = 10, double dx = 5000)
+    {
+        Sql($@"INSERT INTO SystemUsers (UserId, UserName, UserPassword, CoNo, UserLevel, MoneyName, RateMoney, xynd, xyndyy,
+                enddate, IpAddress, unpass, PercentNumA, PercentNumB, PercentNumC, PercentNumD, class_id)
+            VALUES ('{userId}', '{userId}', '{StoredPassword(userId, "pw")}', '{coNo}', {level}, 'RMB', 1, {xynd}, {xyndyy},
+                '2099-12-31', '', {unpass}, 8, 0, 0, 0, '{classId}');
+            INSERT INTO TmClassUser VALUES ('{userId}', '01', {dz}, {dd}, {dx});");
+    }
+
+    // What the site stores as a password: DES (CBC, PKCS7, the key as IV) of id + password + "1", three digits a byte.
+    public static string StoredPassword(string id, string password)
+    {
+        byte[] key = Encoding.ASCII.GetBytes("01234567");
+        byte[] text = Encoding.UTF8.GetBytes(id + password + "1");
+        return string.Concat(DES.Create().CreateEncryptor(key, key).TransformFinalBlock(text, 0, text.Length).Select(b => b.ToString("000")));
     }
 
     static int FreePort()
