@@ -72,3 +72,31 @@ INSERT INTO SystemUsers (UserId, UserName, UserPassword, CoNo, UserLevel, MoneyN
     VALUES ('member1', 'member1', '070234173161001170126041186008021165033231143246', '001', 4, 'RMB', 1, 10000, '2027-12-31',
     '', 10, 0, 0, 0, '00010001');
 INSERT INTO TmClassUser VALUES ('member1', '01', 2000, 10, 5000);
+
+-- Admins (Lc_TmGet.aspx): pwd holds ClsEncrypt.EncryptToNum(AdminId + password, "01234567", "1"); an admin sees the
+-- bets of the members whose class_id starts with its own; AdminLevel 0 is a top admin.
+CREATE TABLE ManageAdmin (AdminId TEXT PRIMARY KEY, Adminname TEXT, pwd TEXT, CoNo TEXT, class_id TEXT, flag INTEGER,
+    xynd REAL, xyndyy REAL, PercentNum REAL, unpass INTEGER DEFAULT 0, AdminLevel INTEGER, AdminHelper TEXT);
+CREATE VIEW v_ManageAdmin_login AS SELECT * FROM ManageAdmin;
+
+-- The bets with their type's class and their member's class_id; those not settled nor deleted, with the admin's share
+-- (PercentNumJe) and the amount at the odds (TmTypePlJe).
+CREATE VIEW v_tmwin AS
+SELECT tmWin.*, TmType.TmClassId, SystemUsers.class_id FROM tmWin
+    INNER JOIN TmType ON TmType.CoNo = tmWin.CoNo AND TmType.TmTypeId = tmWin.TmTypeId
+    INNER JOIN SystemUsers ON SystemUsers.UserId = tmWin.UserId;
+CREATE VIEW v_tmwinChipSum AS
+SELECT *, tmje * PercentNumA / 10 AS PercentNumJe, tmje * TmTypePl AS TmTypePlJe FROM v_tmwin
+    WHERE ManageOver = 0 AND ManageDelete = 0;
+
+-- The twelve zodiacs (TmCaption 'tmproperty') and their numbers.
+CREATE TABLE tmCombo (Tmid INTEGER PRIMARY KEY, TmCaption TEXT, TmCombo TEXT, TmNo TEXT);
+INSERT INTO tmCombo VALUES (1, 'tmproperty', '鼠', '07.19.31.43.'), (2, 'tmproperty', '牛', '06.18.30.42.'),
+    (3, 'tmproperty', '虎', '05.17.29.41.'), (4, 'tmproperty', '兔', '04.16.28.40.'), (5, 'tmproperty', '龙', '03.15.27.39.'),
+    (6, 'tmproperty', '蛇', '02.14.26.38.'), (7, 'tmproperty', '马', '01.13.25.37.49.'), (8, 'tmproperty', '羊', '12.24.36.48.'),
+    (9, 'tmproperty', '猴', '11.23.35.47.'), (10, 'tmproperty', '鸡', '10.22.34.46.'), (11, 'tmproperty', '狗', '09.21.33.45.'),
+    (12, 'tmproperty', '猪', '08.20.32.44.');
+
+-- Sample admin: admin1 (password 123456), top admin of company 001 over member1.
+INSERT INTO ManageAdmin (AdminId, Adminname, pwd, CoNo, class_id, flag, xynd, xyndyy, PercentNum, AdminLevel, AdminHelper)
+    VALUES ('admin1', 'admin1', '251218233111070096063202144144236082029198226062', '001', '0001', 0, 0, 0, 10, 0, '');
