@@ -89,7 +89,7 @@ public sealed class SiteFixture : IDisposable
         return string.Concat(DES.Create().CreateEncryptor(key, key).TransformFinalBlock(text, 0, text.Length).Select(b => b.ToString("000")));
     }
 
-    static int FreePort()
+    public static int FreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();

@@ -100,3 +100,10 @@ INSERT INTO tmCombo VALUES (1, 'tmproperty', '鼠', '07.19.31.43.'), (2, 'tmprop
 -- Sample admin: admin1 (password 123456), top admin of company 001 over member1.
 INSERT INTO ManageAdmin (AdminId, Adminname, pwd, CoNo, class_id, flag, xynd, xyndyy, PercentNum, AdminLevel, AdminHelper)
     VALUES ('admin1', 'admin1', '251218233111070096063202144144236082029198226062', '001', '0001', 0, 0, 0, 10, 0, '');
+
+-- What WebGetHtmlTest.aspx fetched (or the error it met), saved by ClsAutoexeOpenWin for its game type.
+CREATE TABLE AutoexeOpenWin (sysid INTEGER PRIMARY KEY AUTOINCREMENT, GameType TEXT, WinText TEXT, SaveTime TEXT);
+
+-- The listings of Default4.aspx.
+CREATE VIEW v_tmWin_small AS SELECT sysid, tmDateNo, TmClassId, TmTypeId, tmno, tmje, TmTypePl, UserId FROM v_tmwin;
+CREATE VIEW V_TmWinManage AS SELECT * FROM v_tmwin WHERE ManageOver = 0 AND ManageDelete = 0;
