@@ -38,8 +38,13 @@ public sealed class SiteFixture : IDisposable
             {
                 if (Http.GetAsync("GetServerName.aspx").Result.IsSuccessStatusCode) break;
             }
-            catch (AggregateException) when (DateTime.Now < until && !host.HasExited)
+            catch (AggregateException)
             {
+            }
+            if (host.HasExited || DateTime.Now > until)
+            {
+                Dispose();
+                throw new InvalidOperationException("the site did not start");
             }
         }
     }
