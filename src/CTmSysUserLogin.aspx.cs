@@ -105,5 +105,9 @@ public partial class CTmSysUserLogin : System.Web.UI.Page
         {
             Response.Write("UserLogin-Error#" + Request.UserHostAddress + "#" + ex.Message.ToString().Replace("'", " "));
         }
+        finally
+        {
+            myConnection.Close();
+        }
     }
 }

@@ -198,6 +198,10 @@ public partial class Lc_TmGet : System.Web.UI.Page
         }
         catch (System.Exception err)
         {
+            if (myConnection != null)
+            {
+                myConnection.Close();
+            }
             mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
             mMessagebox = HttpUtility.UrlEncode(mMessagebox, System.Text.Encoding.UTF8);
             Response.Write("TmData-Error`" + mMessagebox);
@@ -404,12 +408,14 @@ public partial class Lc_TmGet : System.Web.UI.Page
             }
             return true;
         }
-        catch (System.Data.OleDb.OleDbException)
+        catch (System.Data.OleDb.OleDbException err)
         {
+            mMessagebox = "提示信息！  " + err.Message.ToString().Replace("'", " ");
             return false;
         }
-        catch (System.Exception)
+        catch (System.Exception err)
         {
+            mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
             return false;
         }
     }

@@ -106,11 +106,13 @@ public partial class Lc_Tmpl : System.Web.UI.Page
         }
         catch (OleDbException ex)
         {
+            myConnection.Close();
             mMessagebox = "提示信息！  " + ex.Message.ToString().Replace("'", " ");
             return false;
         }
         catch (Exception ex)
         {
+            myConnection.Close();
             mMessagebox = "错误信息！  " + ex.Message.ToString().Replace("'", " ");
             return false;
         }
@@ -133,6 +135,7 @@ public partial class Lc_Tmpl : System.Web.UI.Page
             myDataAdapter.SelectCommand.Parameters.AddWithValue("?", Session["CoNo"]);
             DataSet myDataSet = new DataSet();
             myDataAdapter.Fill(myDataSet, "v_TmtypeUser"); //用户级别玩法表
+            myTrans = myConnection.BeginTransaction();
 
             int Tmtype = 0;
             double TmAllMoneyIn = 0;
@@ -182,17 +185,26 @@ public partial class Lc_Tmpl : System.Web.UI.Page
             }
 
             Session["UserTmXynd"] = double.Parse(Session["UserTmXynd"].ToString()) - TmAllMoneyIn;
+            myTrans.Commit();
 
             return true;
         }
 
         catch (OleDbException ex)
         {
+            if (myTrans != null)
+            {
+                myTrans.Rollback();
+            }
             mMessagebox = "提示信息！  " + ex.Message.ToString().Replace("'", " ");
             return false;
         }
         catch (Exception ex)
         {
+            if (myTrans != null)
+            {
+                myTrans.Rollback();
+            }
             mMessagebox = "错误信息！  " + ex.Message.ToString().Replace("'", " ");
             return false;
         }
@@ -221,8 +233,8 @@ public partial class Lc_Tmpl : System.Web.UI.Page
                 {
                     if (double.Parse(mtmDataJe[Tmtype]) < double.Parse(myReader["TmTypeDd"].ToString()))
                     {
-                        Response.Write("<script>alert('单注金额小于最低限额！不能提交--" + myReader["TmTypeName"].ToString() +
-                            "  当前最低限额为:" + myReader["TmTypeDd"].ToString() + "')</script>");
+                        mMessagebox = "单注金额小于最低限额！不能提交--" + myReader["TmTypeName"].ToString() +
+                            "  当前最低限额为:" + myReader["TmTypeDd"].ToString();
                         myReader.Close();
                         return false;
                     }

@@ -50,8 +50,9 @@ public partial class WebGetHtmlTest : System.Web.UI.Page
 
 
         }
-        catch (Exception)
+        catch (Exception ex)
         { 
+            HttpText.Value = ex.Message;
         }
 
     } 

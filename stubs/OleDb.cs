@@ -52,10 +52,32 @@ namespace System.Data.OleDb
         {
             Sqlite.Close();
         }
+
+        // SQLite's transaction holds the whole connection, so every command on it takes part.
+        public OleDbTransaction BeginTransaction()
+        {
+            return new OleDbTransaction(OleDbException.Run(() => Sqlite.BeginTransaction()));
+        }
     }
 
     public class OleDbTransaction
     {
+        readonly SqliteTransaction sqlite;
+
+        internal OleDbTransaction(SqliteTransaction sqlite)
+        {
+            this.sqlite = sqlite;
+        }
+
+        public void Commit()
+        {
+            OleDbException.Run(() => { sqlite.Commit(); return 0; });
+        }
+
+        public void Rollback()
+        {
+            OleDbException.Run(() => { sqlite.Rollback(); return 0; });
+        }
     }
 
     public class OleDbParameter

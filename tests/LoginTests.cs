@@ -26,11 +26,12 @@ public class LoginTests(SiteFixture site)
     }
 
     [Fact]
-    public void WebsessPostsButton2Back()
+    public void WebsessButton2ExpiresTheBrowsersCookies()
     {
         var response = site.PostBack("websess.aspx", ("Button2", "Button2"));
 
         Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
         Assert.Contains("Button2", response.Content.ReadAsStringAsync().Result);
+        Assert.Contains(response.Headers.GetValues("Set-Cookie"), cookie => cookie.StartsWith("ASP.NET_SessionId=") && cookie.Contains("expires="));
     }
 }
