@@ -31,7 +31,6 @@ public partial class Default4 : System.Web.UI.Page
         myConnection.Open();
 
         datamg.GetDataSetList(ref ds, sql, 0, 1);
-        int pass1 = ds.Tables[0].Rows.Count;
         myConnection.Close();
     }
 
@@ -48,7 +47,6 @@ public partial class Default4 : System.Web.UI.Page
         myConnection.Open();
 
         datamg.GetDataTable(ref dtbl, sql);
-        int pass1 = dtbl.Rows.Count;
         myConnection.Close();
     }
 
@@ -66,7 +64,6 @@ public partial class Default4 : System.Web.UI.Page
         myConnection.Open();
 
         datamg.GetDataTable(ref dtbl, sql);
-        int pass1 = dtbl.Rows.Count;
         myConnection.Close();
     }
 
@@ -82,7 +79,6 @@ public partial class Default4 : System.Web.UI.Page
         myConnection.Open();
 
         datamg.GetDataSetList(ref ds, sql, 0, 1);
-        int pass1 = ds.Tables[0].Rows.Count;
         myConnection.Close();
     }
 }

@@ -34,7 +34,6 @@ public partial class Lc_TmGet : System.Web.UI.Page
 
             if (sLongin(Request.QueryString["Username"], User_Pwd))
             {
-                string tmData = Request.QueryString["tmData"];
                 bool GettmDataget = true;
                 string GettmData2;
                 string vsearch;
@@ -155,7 +154,6 @@ public partial class Lc_TmGet : System.Web.UI.Page
 
                 if (GettmDataget)
                 {
-                    GettmData2 = "";
                     GettmData2 = GettmStr();
 
                     if (GettmData2 == "")
@@ -263,8 +261,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
             myCommand.Fill(myDataSet, "tmWin");
             for (int i = 0; i < myDataSet.Tables["tmWin"].Rows.Count; i++)
             {
-                int vrowNo = i;
-                DataRow myRow = myDataSet.Tables["tmWin"].Rows[vrowNo];
+                DataRow myRow = myDataSet.Tables["tmWin"].Rows[i];
 
                 string vtmTypeNoArray;
                 vtmTypeNoArray = "";
@@ -289,7 +286,6 @@ public partial class Lc_TmGet : System.Web.UI.Page
                     vtmTypeNoArray = myRow["TmNoValue"].ToString();
                 }
 
-                vf = 0;
                 for (vf = 0; vf < 12; vf++)
                 {
                     vtmTypeNoArray = vtmTypeNoArray.Replace(tm6X[0, vf] + ";", tm6X[1, vf]);
@@ -362,13 +358,11 @@ public partial class Lc_TmGet : System.Web.UI.Page
             myCommand.Fill(myDataSet, "tmWin");
             for (int i = 0; i < myDataSet.Tables["tmWin"].Rows.Count; i++)
             {
-                int vrowNo = i;
-                DataRow myRow = myDataSet.Tables["tmWin"].Rows[vrowNo];
+                DataRow myRow = myDataSet.Tables["tmWin"].Rows[i];
 
                 bool vtmPl;
                 vtmPl = false;
                 string vtmTypeNoArray;
-                vtmTypeNoArray = "";
                 vtmTypeNoArray = myRow["TmTypeValue"].ToString();
                 if (vtmTypeNoArray.IndexOf("49.") != -1)
                 {
@@ -445,8 +439,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
             myCommand.Fill(myDataSet, "tmWin");
             for (int i = 0; i < myDataSet.Tables["tmWin"].Rows.Count; i++)
             {
-                int vrowNo = i;
-                DataRow myRow = myDataSet.Tables["tmWin"].Rows[vrowNo];
+                DataRow myRow = myDataSet.Tables["tmWin"].Rows[i];
 
                 bool vtmPl;
                 vtmPl = true;
@@ -659,8 +652,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
             myCommand.Fill(myDataSet, "tmWin");
             for (int i = 0; i < myDataSet.Tables["tmWin"].Rows.Count; i++)
             {
-                int vrowNo = i;
-                DataRow myRow = myDataSet.Tables["tmWin"].Rows[vrowNo];
+                DataRow myRow = myDataSet.Tables["tmWin"].Rows[i];
                 mTmDataJe[Int32.Parse(myRow["TmnoValue"].ToString())] = mTmDataJe[int.Parse(myRow["TmnoValue"].ToString())] + double.Parse(myRow["tmje"].ToString());
             }
             return true;
@@ -687,7 +679,6 @@ public partial class Lc_TmGet : System.Web.UI.Page
         oda.SelectCommand.Parameters.AddWithValue("@pwd", vUserPassword ?? "");
         DataSet ds = new DataSet();
         oda.Fill(ds, "ManageAdmin");
-        DataView sdv = ds.Tables["ManageAdmin"].DefaultView;
         if (ds.Tables["ManageAdmin"].Rows.Count == 0)
         {
             mMessagebox = "错误信息！用户名或密码错误，不能提交  ";
