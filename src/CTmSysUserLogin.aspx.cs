@@ -36,7 +36,7 @@ public partial class CTmSysUserLogin : System.Web.UI.Page
             }
             else
             {
-                paramuserIp.Value = strHostAddress + "/" + Request.QueryString["auserIp"].ToString();
+                paramuserIp.Value = strHostAddress + "/" + Request.QueryString["auserIp"];
             }
             myCom.Parameters.Add(paramuserIp);
 
@@ -99,11 +99,11 @@ public partial class CTmSysUserLogin : System.Web.UI.Page
         }
         catch (OleDbException oleex)
         {
-            Response.Write("UserLogin-Error#" + Request.UserHostAddress + "#" + oleex.Message.ToString().Replace("'", " "));
+            Response.Write("UserLogin-Error#" + Request.UserHostAddress + "#" + oleex.Message.Replace("'", " "));
         }
         catch (Exception ex)
         {
-            Response.Write("UserLogin-Error#" + Request.UserHostAddress + "#" + ex.Message.ToString().Replace("'", " "));
+            Response.Write("UserLogin-Error#" + Request.UserHostAddress + "#" + ex.Message.Replace("'", " "));
         }
         finally
         {

@@ -46,7 +46,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
                 }
                 else
                 {
-                    vsearch = Request.QueryString["tmclassid"].ToString();
+                    vsearch = Request.QueryString["tmclassid"];
                     if (vsearch == "all")
                     {
                         if (!tmDataGet("tmclassid ='01' or tmclassid ='41'"))
@@ -190,7 +190,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
         catch (System.Data.OleDb.OleDbException err)
         {
             myConnection.Close();
-            mMessagebox = "提示信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + err.Message.Replace("'", " ");
             mMessagebox = HttpUtility.UrlEncode(mMessagebox, System.Text.Encoding.UTF8);
             Response.Write("TmData-Error`" + mMessagebox);
         }
@@ -200,7 +200,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
             {
                 myConnection.Close();
             }
-            mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + err.Message.Replace("'", " ");
             mMessagebox = HttpUtility.UrlEncode(mMessagebox, System.Text.Encoding.UTF8);
             Response.Write("TmData-Error`" + mMessagebox);
         }
@@ -277,7 +277,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
                     {
                         if (s.Trim() != "")
                         {
-                            vtmTypeNoArray = vtmTypeNoArray.Replace((string)s.Trim() + ";", "");
+                            vtmTypeNoArray = vtmTypeNoArray.Replace(s.Trim() + ";", "");
                         }
                     }
                 }
@@ -318,7 +318,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
                 {
                     if (s.Trim() != "")
                     {
-                        mTmDataJe[int.Parse(s.ToString())] = mTmDataJe[int.Parse(s.ToString())] + vtmje100;
+                        mTmDataJe[int.Parse(s)] = mTmDataJe[int.Parse(s)] + vtmje100;
                     }
                 }
             }
@@ -328,12 +328,12 @@ public partial class Lc_TmGet : System.Web.UI.Page
         }
         catch (System.Data.OleDb.OleDbException err)
         {
-            mMessagebox = "提示信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + err.Message.Replace("'", " ");
             return false;
         }
         catch (System.Exception err)
         {
-            mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + err.Message.Replace("'", " ");
             return false;
         }
     }
@@ -396,7 +396,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
                 {
                     if (s.Trim() != "")
                     {
-                        mTmDataJe[int.Parse(s.ToString())] = mTmDataJe[int.Parse(s.ToString())] + vtmje100;
+                        mTmDataJe[int.Parse(s)] = mTmDataJe[int.Parse(s)] + vtmje100;
                     }
                 }
             }
@@ -404,12 +404,12 @@ public partial class Lc_TmGet : System.Web.UI.Page
         }
         catch (System.Data.OleDb.OleDbException err)
         {
-            mMessagebox = "提示信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + err.Message.Replace("'", " ");
             return false;
         }
         catch (System.Exception err)
         {
-            mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + err.Message.Replace("'", " ");
             return false;
         }
     }
@@ -609,7 +609,7 @@ public partial class Lc_TmGet : System.Web.UI.Page
                 {
                     if (s.Trim() != "")
                     {
-                        mTmDataJe[int.Parse(s.ToString())] = mTmDataJe[int.Parse(s.ToString())] + vtmje100;
+                        mTmDataJe[int.Parse(s)] = mTmDataJe[int.Parse(s)] + vtmje100;
                     }
                 }
 
@@ -620,12 +620,12 @@ public partial class Lc_TmGet : System.Web.UI.Page
         }
         catch (System.Data.OleDb.OleDbException err)
         {
-            mMessagebox = "提示信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + err.Message.Replace("'", " ");
             return false;
         }
         catch (System.Exception err)
         {
-            mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + err.Message.Replace("'", " ");
             return false;
         }
     }
@@ -659,12 +659,12 @@ public partial class Lc_TmGet : System.Web.UI.Page
         }
         catch (System.Data.OleDb.OleDbException err)
         {
-            mMessagebox = "提示信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + err.Message.Replace("'", " ");
             return false;
         }
         catch (System.Exception err)
         {
-            mMessagebox = "错误信息！  " + err.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + err.Message.Replace("'", " ");
             return false;
         }
     }

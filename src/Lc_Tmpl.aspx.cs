@@ -107,13 +107,13 @@ public partial class Lc_Tmpl : System.Web.UI.Page
         catch (OleDbException ex)
         {
             myConnection.Close();
-            mMessagebox = "提示信息！  " + ex.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + ex.Message.Replace("'", " ");
             return false;
         }
         catch (Exception ex)
         {
             myConnection.Close();
-            mMessagebox = "错误信息！  " + ex.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + ex.Message.Replace("'", " ");
             return false;
         }
 
@@ -196,7 +196,7 @@ public partial class Lc_Tmpl : System.Web.UI.Page
             {
                 myTrans.Rollback();
             }
-            mMessagebox = "提示信息！  " + ex.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + ex.Message.Replace("'", " ");
             return false;
         }
         catch (Exception ex)
@@ -205,7 +205,7 @@ public partial class Lc_Tmpl : System.Web.UI.Page
             {
                 myTrans.Rollback();
             }
-            mMessagebox = "错误信息！  " + ex.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + ex.Message.Replace("'", " ");
             return false;
         }
 
@@ -290,12 +290,12 @@ public partial class Lc_Tmpl : System.Web.UI.Page
         }
         catch (OleDbException ex)
         {
-            mMessagebox = "提示信息！  " + ex.Message.ToString().Replace("'", " ");
+            mMessagebox = "提示信息！  " + ex.Message.Replace("'", " ");
             return false;
         }
         catch (Exception ex)
         {
-            mMessagebox = "错误信息！  " + ex.Message.ToString().Replace("'", " ");
+            mMessagebox = "错误信息！  " + ex.Message.Replace("'", " ");
             return false;
         }
     }
