@@ -20,9 +20,9 @@ public partial class CTmSysUserLogin : System.Web.UI.Page
             OleDbCommand myCom = new OleDbCommand("P_CTmSysUserLoginAdd", myConnection);
             myCom.CommandType = CommandType.StoredProcedure;
 
-            OleDbParameter firstParameter = new OleDbParameter("@aUserId", OleDbType.VarChar,250);
-            firstParameter.Value = Request.QueryString["aUserId"];
-            myCom.Parameters.Add(firstParameter);
+            OleDbParameter paramUserId = new OleDbParameter("@aUserId", OleDbType.VarChar,250);
+            paramUserId.Value = Request.QueryString["aUserId"];
+            myCom.Parameters.Add(paramUserId);
 
             OleDbParameter paramUserNo = new OleDbParameter("@aUserNo", OleDbType.VarChar, 50);
             paramUserNo.Value = Request.QueryString["aUserNo"];
@@ -61,8 +61,8 @@ public partial class CTmSysUserLogin : System.Web.UI.Page
                 String Userlongin = (String)myCommand.ExecuteScalar();
                 if (Userlongin == null)
                 { 
-                    String InserttStr = "INSERT INTO CTmSysUser  (userKey,UserId,   sysClass, Userlongin) VALUES (@userKey,@UserId,   @sysClass, @Userlongin) ";
-                    OleDbCommand myicom = new OleDbCommand(InserttStr, myConnection);
+                    String InsertStr = "INSERT INTO CTmSysUser  (userKey,UserId,   sysClass, Userlongin) VALUES (@userKey,@UserId,   @sysClass, @Userlongin) ";
+                    OleDbCommand myicom = new OleDbCommand(InsertStr, myConnection);
 
                     myicom.Parameters.Add("@userKey", OleDbType.VarChar, 50); 
                     myicom.Parameters["@userKey"].Value = Request.QueryString["auserKey"]; 

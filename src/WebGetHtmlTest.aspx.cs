@@ -75,13 +75,13 @@ public partial class WebGetHtmlTest : System.Web.UI.Page
     }
 
 
-    public void WebDataSave(string vErrorInfo)
+    public void WebDataSave(string vText)
     {
         ClsAutoexeOpenWin WebGetHtmlWinNo = new ClsAutoexeOpenWin();
         WebGetHtmlWinNo.SqlConn = Application["MySqlConn"].ToString();
         WebGetHtmlWinNo.GameType = "P3";//先固定三D
 
-        WebGetHtmlWinNo.WebRequestErrorBack(vErrorInfo);
+        WebGetHtmlWinNo.WebRequestErrorBack(vText);
     }
 
     #endregion

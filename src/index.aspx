@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="postaa" %>
+<%@ Page Language="C#" Inherits="index" %>
 <html>
 <body>
     <form id="form1" runat="server">
